@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using BelneLia;
-using BelneLia.Data;
 using BelneLia.BatchPlus.Types;
-using BelneLia.StringLib;
-using BelneLia.C1ExpressionEvaluator;
-using BelneLia.Util;
 using System.Windows.Forms; 
 
 namespace BelneLia.BatchPlus.Types
@@ -37,6 +33,19 @@ namespace BelneLia.BatchPlus.Types
     /// and overwrite the same value in turn; the last write is the one the raiser sees.
     /// </summary>
     public delegate void CanBeDeleted(DataElement sender, ref bool bCanBeDeleted);
+
+    /// <summary>
+    /// Raised by DataElement.Delete with the value of the deleted row.
+    /// </summary>
+    public delegate void ItemDeleted(string sValue);
+
+    /// <summary>
+    /// A section header or control that releases itself when its SchemeNode is cleared.
+    /// </summary>
+    public interface ALTAVANUnwinder
+    {
+        void Unwind();
+    }
 
     public interface OperationsUserInterfaceClientInterface
     {

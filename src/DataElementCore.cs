@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Schema;
 
 using BelneLia.BatchPlus.ErrorReporter;
-using BelneLia.BatchPlus.Configurator;
-using BelneLia.BatchPlus.OCError;
 
 namespace BelneLia.BatchPlus.Types
 {

@@ -98,7 +98,6 @@ namespace BelneLia.BatchPlus.Types
                             lstDataGroups.Add(dg);
                             dePredicate = new DataElement(tde, false, false);
                             dePredicate.DataGroup = dg;
-                            this.DataGroups.Add(dg);
                             dg.DataElements.Add(dePredicate );
                             dePredicate.Key.OperationTypeID = k.OperationTypeID;
                             dePredicate.Key.GroupTypeID = k.GroupTypeID;

@@ -1097,6 +1097,7 @@ namespace BelneLia.BatchPlus.Types
                             else if (xmlaName.Name == "UITypeSecond")
                             {
                                 o.UITypeUserDefinedSecond = xmlaName.Value;
+                                IsLayoutConsumed = true;
                             }
                             else if (xmlaName.Name == "UIHeight")
                             {
@@ -1245,9 +1246,13 @@ namespace BelneLia.BatchPlus.Types
         }
 
         public void ReportOperationDataTypes(TypeDataElement tde, string sIndent)
-        { }
+        {
+            ErrorReporter.ErrorReporter.ReportError("OperationsTypeManager", ErrorLevel.ErrLvlThd, tde.ReportLine(sIndent), false, true, true);
+        }
         public void ReportOperationDataTypes(TypeUIElement tuie, string sIndent)
-        { }
+        {
+            ErrorReporter.ErrorReporter.ReportError("OperationsTypeManager", ErrorLevel.ErrLvlThd, tuie.ReportLine(sIndent), false, true, true);
+        }
 
       
         /// <summary>

@@ -304,7 +304,7 @@ namespace BelneLia.BatchPlus.Types
 		/// <param name="sIndent">Indent characters</param>
 		public void Report (string sIndent)
 		{
-			ErrorReporter.ReportError ("OperationsTypeManager", ErrorLevel.DEBUG, sIndent + ToString (), false, true, true);
+			ErrorReporter.ErrorReporter.ReportError ("OperationsTypeManager", ErrorLevel.DEBUG, sIndent + ToString (), false, true, true);
 
 			// Each level of depth adds one "~" to the prefix, so a grandchild is logged with "~~".
 			sIndent += "~";
