@@ -138,12 +138,13 @@ namespace BelneLia.BatchPlus.Types
          {
             foreach (DataElement de in this.PageManager.ManagedElements)
             {
-               // With RowIndex 0, each pass removes the core at PageOffset. The next core then
-               // shifts into that slot, so PageSize passes remove PageSize consecutive rows
-               // starting at the current page offset. Every managed element is cut by the same
-               // amount.
-               de.RowIndex = 0;
+               // Each pass removes the core at the last page's offset, whatever the current page.
+               // The next core then shifts into that slot, so PageSize passes remove the last
+               // page's rows. Every managed element is cut by the same amount, and its RowIndex
+               // is left at 0 as before.
+               de.RowIndex = (this.PageManager.PageCount - 1) * this.PageManager.PageSize - de.PageOffset;
                de.Delete();
+               de.RowIndex = 0;
             }
 
             
@@ -1220,7 +1221,7 @@ namespace BelneLia.BatchPlus.Types
          {
             // setup a trial instance of the value
             double? dTrial = null;
-            int nTrial;
+            long nTrial;
 
             if (this.Type == TypeValues.telDouble)
             {
@@ -1245,10 +1246,7 @@ namespace BelneLia.BatchPlus.Types
                   //trial of the conversion of the string to a numeral value
                   if (this.Value != null && this.Value.Length > 0)
                   {
-                     // Convert.ToInt32 is used even for a "long" field, so an entry beyond the
-                     // Int32 range throws OverflowException. The catch below reports that as an
-                     // invalid format rather than a range error.
-                     nTrial = Convert.ToInt32(this.Value);
+                     nTrial = Convert.ToInt64(this.Value);
                      dTrial = Convert.ToDouble(nTrial);
                   }
                }

@@ -580,8 +580,14 @@ namespace BelneLia.BatchPlus.Types
             {
             IFormatter fmtBinary = new BinaryFormatter();
             Stream stmFileStream = new FileStream(sFileName, FileMode.Create, FileAccess.Write, FileShare.None);
-            fmtBinary.Serialize(stmFileStream, this);
-            stmFileStream.Close();
+            try
+                {
+                fmtBinary.Serialize(stmFileStream, this);
+                }
+            finally
+                {
+                stmFileStream.Close();
+                }
             }
 
         /// <summary>
@@ -591,9 +597,16 @@ namespace BelneLia.BatchPlus.Types
             {
             IFormatter fmtBinary = new BinaryFormatter();
             Stream stmFileStream = new FileStream(sFileName, FileMode.Open, FileAccess.Read, FileShare.None);
-            DataOperation dop = (DataOperation) fmtBinary.Deserialize(stmFileStream);
-            dop.OperationsTypeManager = OperationsTypeManager.GetOperationsTypeManagerSingleton();
-            stmFileStream.Close();
+            DataOperation dop;
+            try
+                {
+                dop = (DataOperation) fmtBinary.Deserialize(stmFileStream);
+                dop.OperationsTypeManager = OperationsTypeManager.GetOperationsTypeManagerSingleton();
+                }
+            finally
+                {
+                stmFileStream.Close();
+                }
             return dop;
             }
 
@@ -655,7 +668,7 @@ namespace BelneLia.BatchPlus.Types
                         int i,j;
                         if (de.IsPaged)
                             {
-                            for (i = 0; i < de.PageManager.PageCount; i++)
+                            for (i = 0; i < de.PageManager.PageCount && lstde.Contains(de) == false; i++)
                                 {
                                 de.PageManager.PageIndex = i;
                                 if (de.IsColumn)

@@ -114,6 +114,11 @@ namespace BelneLia.BatchPlus.Types
                 sdOperationTypes.Clear();
             }
 
+            if (sdOperationTypesByID != null)
+            {
+                sdOperationTypesByID.Clear();
+            }
+
             if (sdSectionTypes != null)
             {
                 sdSectionTypes.Clear();
@@ -336,15 +341,21 @@ namespace BelneLia.BatchPlus.Types
              // XmlReader.Create then throws ArgumentNullException.
              myFile = this.GetType().Assembly.GetManifestResourceStream("DorvaDex.BPOD.xml");
              XmlReader fileReader = XmlReader.Create(myFile);
+            try
+            {
+                XmlDocument xmlOpXMLDocObject = new XmlDocument();
+                xmlOpXMLDocObject.Load(fileReader);
 
-            XmlDocument xmlOpXMLDocObject = new XmlDocument();
-            xmlOpXMLDocObject.Load(fileReader);
 
-
-            // Only the first node is examined. If it is not the Operations element (for example an
-            // XML declaration comes first), ParseOperationTypes silently loads nothing.
-            ParseOperationTypes(xmlOpXMLDocObject.FirstChild);
-            fileReader.Close();
+                // Only the first node is examined. If it is not the Operations element (for example an
+                // XML declaration comes first), ParseOperationTypes silently loads nothing.
+                ParseOperationTypes(xmlOpXMLDocObject.FirstChild);
+            }
+            finally
+            {
+                fileReader.Close();
+                myFile.Close();
+            }
         }
 
         /// <summary>
@@ -360,14 +371,20 @@ namespace BelneLia.BatchPlus.Types
             Stream myFile;
             myFile = this.GetType().Assembly.GetManifestResourceStream("DorvaDex.BPBT.xml");
             XmlReader fileReader = XmlReader.Create(myFile);
+            try
+            {
+                XmlDocument xmlBPBTXMLDocObject = new XmlDocument();
+                xmlBPBTXMLDocObject.Load(fileReader);
 
-            XmlDocument xmlBPBTXMLDocObject = new XmlDocument();
-            xmlBPBTXMLDocObject.Load(fileReader);
-
-            // The whole document is passed. ParseDefinitions itself descends to FirstChild, which
-            // must be the BatchPlusTypes element.
-            ParseDefinitions(xmlBPBTXMLDocObject);
-            fileReader.Close();
+                // The whole document is passed. ParseDefinitions itself descends to FirstChild, which
+                // must be the BatchPlusTypes element.
+                ParseDefinitions(xmlBPBTXMLDocObject);
+            }
+            finally
+            {
+                fileReader.Close();
+                myFile.Close();
+            }
         }
 
 
@@ -1399,31 +1416,31 @@ namespace BelneLia.BatchPlus.Types
                             }
                         }
                     }
-
-                    // Lists from BPBT.xml win. A database list with the same name is emptied and
-                    // replaced, not merged.
-                    foreach (var kvp in operationModelListType)
-                    {
-                        if (sdListsTypes.ContainsKey(kvp.Key))
-                        {
-                            sdListsTypes[kvp.Key].Clear();
-                        }
-                        else
-                        {
-                            sdListsTypes.Add(kvp.Key, new List<ListItem>());
-                        }
-                        foreach (var listValuesPair in kvp.Value)
-                        {
-                            // For XML items the Name serves as both key and display text, and the
-                            // Value is the internal value.
-                            sdListsTypes[kvp.Key].Add(new ListItem(listValuesPair.Key, listValuesPair.Key, listValuesPair.Value));
-                        }
-                    }
                 }
                 catch (Exception ex)
                 {
                     //non-critical error: if we can't load the static list from DB, inform the user then move on
                     ErrorReporter.ErrorReporter.ReportError(null, ErrorLevel.ErrLvlMajErr, ex.ToString(), true, false, true);
+                }
+
+                // Lists from BPBT.xml win. A database list with the same name is emptied and
+                // replaced, not merged.
+                foreach (var kvp in operationModelListType)
+                {
+                    if (sdListsTypes.ContainsKey(kvp.Key))
+                    {
+                        sdListsTypes[kvp.Key].Clear();
+                    }
+                    else
+                    {
+                        sdListsTypes.Add(kvp.Key, new List<ListItem>());
+                    }
+                    foreach (var listValuesPair in kvp.Value)
+                    {
+                        // For XML items the Name serves as both key and display text, and the
+                        // Value is the internal value.
+                        sdListsTypes[kvp.Key].Add(new ListItem(listValuesPair.Key, listValuesPair.Key, listValuesPair.Value));
+                    }
                 }
             }
 

@@ -309,9 +309,13 @@ namespace BelneLia.BatchPlus.Types
 			// Each level of depth adds one "~" to the prefix, so a grandchild is logged with "~~".
 			sIndent += "~";
 
-			foreach (SchemeNode sn in Children)
+			// A cleared node has no children list.
+			if (Children != null)
 			{
-				sn.Report (sIndent);
+				foreach (SchemeNode sn in Children)
+				{
+					sn.Report (sIndent);
+				}
 			}
 		}
 
@@ -377,8 +381,7 @@ namespace BelneLia.BatchPlus.Types
 
 					lstsnChildren.Clear ();
 
-					// After Clear, Children returns null, so ToString and Report on a cleared node
-					// throw.
+					// After Clear, Children returns null. ToString and Report allow for that.
 					lstsnChildren = null;
 
 					//
@@ -406,7 +409,7 @@ namespace BelneLia.BatchPlus.Types
 		/// <returns></returns>
 		public override string ToString ()
 		{
-			if (Children.Count > 0)
+			if (Children != null && Children.Count > 0)
 			{
 				return ("[" + Type + "][" + Name + "][" + Children.Count + "]");
 			}

@@ -31,6 +31,17 @@ namespace DorvaDex.Tests
         }
 
         [Fact]
+        public void TheCatalogueReloadsAfterAReset()
+        {
+            otm.Reset();
+            Assert.Null(otm.GetOperationType(1L));
+
+            otm.LoadDefinitionsFile();
+            otm.LoadOperationsFile();
+            Assert.Same(otm.GetOperationType("Heat"), otm.GetOperationType(1L));
+        }
+
+        [Fact]
         public void AnUnknownNameIsReportedAndGivesNull()
         {
             using (var trace = new TraceCapture())

@@ -303,10 +303,14 @@ namespace DorvaDex.Tests
             Assert.Equal(1, pm.PageIndex);
 
             pm.PageIndex = 0;
+            deDuration.RowIndex = 0;
+            deDuration.Value = "10";
             deController.PageDelete();
             Assert.Equal(3, deDuration.Count);
             Assert.Equal(1, pm.PageCount);
-            Assert.Equal("15", deDuration.Value);
+            Assert.Equal("10", deDuration.Value);
+            deDuration.RowIndex = 2;
+            Assert.Null(deDuration.Value);
         }
 
         [Fact]

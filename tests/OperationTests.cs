@@ -118,6 +118,18 @@ namespace DorvaDex.Tests
             Assert.Equal(new[] { "Temperature" }, dop.GetDataElementsByGroup(10, 0, true, false).Select(de => de.Name));
             Assert.Equal(new[] { "Pressure" }, dop.GetDataElementsByGroup(10, 0, false, true).Select(de => de.Name));
             Assert.Single(dop.GetDataElementsByGroup(12, 0, false, false));
+
+            // StepDuration as a member of a paged grid, as the factory builds one.
+            DataElement deDuration = Element("Double", 10, 108);
+            deDuration.IsColumn = true;
+            Element("Long", 10, 109).PageAppend();
+            Element("Long", 10, 109).PageAppend();
+            foreach (int nPage in new[] { 0, 1 })
+            {
+                deDuration.PageManager.PageIndex = nPage;
+                deDuration.IsUserValue = true;
+            }
+            Assert.Equal(new[] { "Temperature", "StepDuration" }, dop.GetDataElementsByGroup(10, 0, true, false).Select(de => de.Name));
         }
 
         [Fact]
