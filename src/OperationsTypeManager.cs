@@ -289,13 +289,10 @@ namespace BelneLia.BatchPlus.Types
         /// <returns></returns>
         public TypeGroup GetGroupType(string sName)
         {
-            // The TryGetValue out parameter overwrites this instance, so it is never the value
-            // returned.
-            TypeGroup tgTmp = new TypeGroup();
+            TypeGroup tgTmp;
             // Also reports a critical error when the group is missing. ParseMemberTypes relies on
             // this to flag undefined GroupType references.
-            bool AreGroupInfoTypes = sdGroupTypes.TryGetValue(sName, out tgTmp);
-            if (AreGroupInfoTypes == false)
+            if (sdGroupTypes.TryGetValue(sName, out tgTmp) == false)
             {
                 ErrorReporter.ErrorReporter.ReportError("OperationsTypeManager", ErrorLevel.ErrLvlCritErr, string.Format("Group Type [{0}] was not found.  Exception: Index not found", sName), false, false, true);
                 return (null);
@@ -520,7 +517,7 @@ namespace BelneLia.BatchPlus.Types
         {
             TypeSubsection tss = null;
 
-            bool IsLayoutConsumed = false;
+            bool IsAttributeConsumed = false;
 
             // Unlike the other element names, "subsection" is matched case-insensitively.
             foreach (XmlNode xmln in xmlnParent.ChildNodes)
@@ -534,41 +531,41 @@ namespace BelneLia.BatchPlus.Types
                         {
                             // The flag is reset for each attribute, so every unknown attribute is
                             // reported on its own.
-                            IsLayoutConsumed = false;
+                            IsAttributeConsumed = false;
                             if (xmlaName.Name == "DataType")
                             {
                                 tss.DataType = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "GroupType")
                             {
                                 tss.GroupType = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "IncludeResetEntry")
                             {
                                 tss.IncludeResetEntry = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "Layout")
                             {
                                 tss.Layout = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "Name")
                             {
                                 tss.Name = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "HelpID")
                             {
                                 tss.HelpId = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "Value")
                             {
                                 tss.Value = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "UIType")
                             {
@@ -578,12 +575,12 @@ namespace BelneLia.BatchPlus.Types
                                 if (string.Compare("MoveCopySubSection", xmlaName.Value) == 0)
                                 {
                                     tss.TypeUI = TypeUIs.SubSectionMoveCopy;
-                                    IsLayoutConsumed = true;
+                                    IsAttributeConsumed = true;
                                 }
                             }
 
 
-                            if (IsLayoutConsumed == false)
+                            if (IsAttributeConsumed == false)
                             {
                                 // The report is flagged differently from lookup failures, through
                                 // the last three arguments. Parsing continues with the attribute
@@ -701,7 +698,7 @@ namespace BelneLia.BatchPlus.Types
 
             if (xmlnParent != null && xmlnParent.Name == "BatchPlusTypes")
             {
-                bool IsLayoutConsumed = false;
+                bool IsAttributeConsumed = false;
                 foreach (XmlNode xmln in xmlnParent.ChildNodes)
                 {
                     if (xmln.Name == "UIElement")
@@ -709,45 +706,45 @@ namespace BelneLia.BatchPlus.Types
                         tui = new TypeUIElement();
                         foreach (XmlAttribute xmlaName in xmln.Attributes)
                         {
-                            IsLayoutConsumed = false;
+                            IsAttributeConsumed = false;
                             if (xmlaName.Name == "Name")
                             {
                                 tui.Name = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
                             if (xmlaName.Name == "HelpID")
                             {
                                 tui.HelpId = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "Type")
                             {
                                 tui.Type = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "Data")
                             {
                                 tui.Data = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "Filter")
                             {
                                 tui.Filter = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "PageSize")
                             {
                                 // A non-numeric PageSize throws FormatException and aborts the
                                 // load.
                                 tui.PageSize = Convert.ToInt32(xmlaName.Value);
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "ReturnType")
                             {
                                 tui.ReturnType = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
-                            if (IsLayoutConsumed == false)
+                            if (IsAttributeConsumed == false)
                             {
                                 ErrorReporter.ErrorReporter.ReportError("OperationsTypeManager", ErrorLevel.ErrLvlCritErr, string.Format("While processing UIElement [{0}] the attribute [{1}] was not recognized.", tui.Name, xmlaName.Name), false, true, false);
                             }
@@ -773,7 +770,7 @@ namespace BelneLia.BatchPlus.Types
 
             if (xmlnParent != null && xmlnParent.Name == "BatchPlusTypes")
             {
-                bool IsLayoutConsumed = false;
+                bool IsAttributeConsumed = false;
 
                 foreach (XmlNode xmln in xmlnParent.ChildNodes)
                 {
@@ -787,63 +784,63 @@ namespace BelneLia.BatchPlus.Types
                         {
                             // Build the Set as a group.
                             ts = new TypeSet();
-                            IsLayoutConsumed = true;
+                            IsAttributeConsumed = true;
                         }
                         else if (xmln.Name == "Group")
                         {
                             // Build the Set as a group.
                             ts = new TypeGroup();
-                            IsLayoutConsumed = true;
+                            IsAttributeConsumed = true;
                         }
                         else if (xmln.Name == "GroupSet")
                         {
                             ts = new TypeGroupSet();
-                            IsLayoutConsumed = true;
+                            IsAttributeConsumed = true;
                         }
 
 
                         // This reset discards the values set in the branches above. Only the
                         // attributes decide the flag, and it is not reset per attribute.
-                        IsLayoutConsumed = false;
+                        IsAttributeConsumed = false;
 
                         foreach (XmlAttribute xmlaName in xmln.Attributes)
                         {
                             if (xmlaName.Name == "DataType")
                             {
                                 ts.DataType = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "Name")
                             {
                                 ts.Name = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "HelpID")
                             {
                                 ts.HelpId = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "UIType")
                             {
                                 if (xmlaName.Value == "StandardStatements")
                                 {
                                     ts.UIType = TypeUIs.StandardStatements;
-                                    IsLayoutConsumed = true;
+                                    IsAttributeConsumed = true;
                                 }
                                 else if (xmlaName.Value == "Comments")
                                 {
                                     ts.UIType = TypeUIs.Comments;
-                                    IsLayoutConsumed = true;
+                                    IsAttributeConsumed = true;
                                 }
                                 else if (xmlaName.Value == "Grid")
                                 {
                                     ts.UIType = TypeUIs.Grid;
-                                    IsLayoutConsumed = true;
+                                    IsAttributeConsumed = true;
                                 }
                                 else if (xmlaName.Value == "RadioSelection")
                                 {
                                     ts.UIType = TypeUIs.RadioSelection;
-                                    IsLayoutConsumed = true;
+                                    IsAttributeConsumed = true;
                                 }
                                 else
                                 {
@@ -862,26 +859,26 @@ namespace BelneLia.BatchPlus.Types
                             else if (xmlaName.Name == "GroupID")
                             {
                                 ((TypeGroup)ts).GroupID = Convert.ToInt32(xmlaName.Value);
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "MaximumRows")
                             {
                                 // A non-numeric MaximumRows throws FormatException and aborts the
                                 // load.
                                 ts.MaximumRows = Convert.ToInt32(xmlaName.Value);
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "Layout")
                             {
                                 ts.Layout = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "Title")
                             {
                                 ((TypeGroup)ts).Title = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                IsAttributeConsumed = true;
                             }
-                            if (IsLayoutConsumed == false)
+                            if (IsAttributeConsumed == false)
                             {
                                 ErrorReporter.ErrorReporter.ReportError("OperationsTypeManager", ErrorLevel.ErrLvlCritErr, string.Format("While processing the set/group [{0}] the attribute [{1}] was not recognized.", ts.Name, xmlaName.Name), false, true, false);
                             }
@@ -921,219 +918,219 @@ namespace BelneLia.BatchPlus.Types
         public void ParseMemberTypes(List<TypeMember> lmt, XmlNode xmlnParent, string sID)
         {
             // Fills lmt in document order. sID only labels error messages and command identifiers.
-            TypeMember o = null;
+            TypeMember tm = null;
 
-            bool IsLayoutConsumed = false;
+            bool IsAttributeConsumed = false;
             foreach (XmlNode xmln in xmlnParent.ChildNodes)
             {
                 if (xmln.Name == "Member")
                 {
-                    o = new TypeMember();
+                    tm = new TypeMember();
                     if (xmln.Attributes != null)
                     {
                         foreach (XmlAttribute xmlaName in xmln.Attributes)
                         {
                             // The flag is reset per attribute, so each unknown attribute is
                             // reported separately with its value.
-                            IsLayoutConsumed = false;
+                            IsAttributeConsumed = false;
                             // Name uses a separate if and falls through the else-if chain. It
                             // stays consumed because no later branch clears the flag.
                             if (xmlaName.Name == "Name")
                             {
-                                o.Name = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                tm.Name = xmlaName.Value;
+                                IsAttributeConsumed = true;
                             }
                             if (xmlaName.Name == "HelpID")
                             {
-                                o.HelpId = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                tm.HelpId = xmlaName.Value;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "Border")
                             {
-                                o.Border = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                tm.Border = xmlaName.Value;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "Button")
                             {
-                                o.ButtonName = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                tm.ButtonName = xmlaName.Value;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "Collapsible")
                             {
-                                o.Collapsible = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                tm.Collapsible = xmlaName.Value;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "DataType")
                             {
                                 // The attribute is only accepted if the data type is defined.
-                                o.DataType = xmlaName.Value;
+                                tm.DataType = xmlaName.Value;
                                 if (GetDataElementType(xmlaName.Value) != null)
                                 {
-                                    IsLayoutConsumed = true;
+                                    IsAttributeConsumed = true;
                                 }
                             }
                             else if (xmlaName.Name == "DataTypeSecond")
                             {
                                 // The attribute is only accepted if the data type is defined.
-                                o.DataTypeSecond = xmlaName.Value;
+                                tm.DataTypeSecond = xmlaName.Value;
                                 if (GetDataElementType(xmlaName.Value) != null)
                                 {
-                                    IsLayoutConsumed = true;
+                                    IsAttributeConsumed = true;
                                 }
                             }
                             else if (xmlaName.Name == "GroupIndex")
                             {
-                                o.GroupIndex = Convert.ToInt32(xmlaName.Value);
-                                IsLayoutConsumed = true;
+                                tm.GroupIndex = Convert.ToInt32(xmlaName.Value);
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "GroupType")
                             {
                                 // The attribute is only accepted if the group type is defined.
-                                o.GroupType = xmlaName.Value;
+                                tm.GroupType = xmlaName.Value;
                                 // GetGroupType reports its own critical error when the group is
                                 // missing. An undefined group therefore produces two reports, this
                                 // one and the one below.
                                 if (GetGroupType(xmlaName.Value) != null)
                                 {
-                                    IsLayoutConsumed = true;
+                                    IsAttributeConsumed = true;
                                 }
                             }
                             else if (xmlaName.Name == "Layout")
                             {
-                                o.Layout = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                tm.Layout = xmlaName.Value;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "GroupSetType")
                             {
                                 // The attribute is only accepted if the group set type is defined.
-                                o.GroupSetType = xmlaName.Value;
+                                tm.GroupSetType = xmlaName.Value;
                                 if (GetGroupSetType(xmlaName.Value) != null)
                                 {
-                                    IsLayoutConsumed = true;
+                                    IsAttributeConsumed = true;
                                 }
                             }
                             else if (xmlaName.Name == "PageManager")
                             {
-                                o.PageManager = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                tm.PageManager = xmlaName.Value;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "RangeUOM")
                             {
-                                o.RangeUOM = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                tm.RangeUOM = xmlaName.Value;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "ExcludeRange")
                             {
                                 // Convert.ToBoolean accepts only "True" or "False"
                                 // (case-insensitive). Any other text throws FormatException and
                                 // aborts the load.
-                                o.IsRangeExcluded = Convert.ToBoolean(xmlaName.Value);
-                                IsLayoutConsumed = true;
+                                tm.IsRangeExcluded = Convert.ToBoolean(xmlaName.Value);
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "ReadOnly")
                             {
-                                o.ReadOnly = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                tm.ReadOnly = xmlaName.Value;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "ReferenceElement")
                             {
-                                o.ReferenceElement = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                tm.ReferenceElement = xmlaName.Value;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "SetType")
                             {
-                                o.SetType = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                tm.SetType = xmlaName.Value;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "Title")
                             {
-                                o.Title = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                tm.Title = xmlaName.Value;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "Text")
                             {
-                                o.Text = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                tm.Text = xmlaName.Value;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "UIType")
                             {
-                                o.UITypeUserDefined = xmlaName.Value;
+                                tm.UITypeUserDefined = xmlaName.Value;
                                 // Built-in UI types are matched case-insensitively, while the
                                 // original spelling is kept in UITypeUserDefined.
-                                switch (o.UITypeUserDefined.ToLower())
+                                switch (tm.UITypeUserDefined.ToLower())
                                 {
                                     case "bitmap":
-                                        o.UITypeInternal = TypeUIs.Bitmap;
-                                        IsLayoutConsumed = true;
+                                        tm.UITypeInternal = TypeUIs.Bitmap;
+                                        IsAttributeConsumed = true;
                                         break;
                                     case "checkbox":
-                                        o.UITypeInternal = TypeUIs.CheckBox;
-                                        IsLayoutConsumed = true;
+                                        tm.UITypeInternal = TypeUIs.CheckBox;
+                                        IsAttributeConsumed = true;
                                         break;
                                     case "filepath":
-                                        o.UITypeInternal = TypeUIs.FilePath;
-                                        IsLayoutConsumed = true;
+                                        tm.UITypeInternal = TypeUIs.FilePath;
+                                        IsAttributeConsumed = true;
                                         break;
                                     case "label":
-                                        o.UITypeInternal = TypeUIs.Label;
-                                        IsLayoutConsumed = true;
+                                        tm.UITypeInternal = TypeUIs.Label;
+                                        IsAttributeConsumed = true;
                                         break;
                                     case "recipetext":
-                                        o.UITypeInternal = TypeUIs.RecipeText;
-                                        IsLayoutConsumed = true;
+                                        tm.UITypeInternal = TypeUIs.RecipeText;
+                                        IsAttributeConsumed = true;
                                         break;
                                     case "radiochoice":
-                                        o.UITypeInternal = TypeUIs.RadioChoice;
-                                        IsLayoutConsumed = true;
+                                        tm.UITypeInternal = TypeUIs.RadioChoice;
+                                        IsAttributeConsumed = true;
                                         break;
                                     case "utilityloader":
-                                        o.UITypeInternal = TypeUIs.UtilityLoader;
-                                        IsLayoutConsumed = true;
+                                        tm.UITypeInternal = TypeUIs.UtilityLoader;
+                                        IsAttributeConsumed = true;
                                         break;
                                     case "copyvalues":
-                                        o.UITypeInternal = TypeUIs.CopyValues;
-                                        IsLayoutConsumed = true;
+                                        tm.UITypeInternal = TypeUIs.CopyValues;
+                                        IsAttributeConsumed = true;
                                         break;
                                     case "streamseditor":
-                                        o.UITypeInternal = TypeUIs.StreamsEditor;
-                                        IsLayoutConsumed = true;
+                                        tm.UITypeInternal = TypeUIs.StreamsEditor;
+                                        IsAttributeConsumed = true;
                                         break;
                                     default:
                                         // Any other value is treated as a user-defined UI element
                                         // and accepted only when a UIElement of that exact,
                                         // case-sensitive name was loaded. GetUIElementType does
                                         // not report a miss, so only the report below appears.
-                                        o.UITypeInternal = TypeUIs.UserDefined;
-                                        if (GetUIElementType(o.UITypeUserDefined) != null)
+                                        tm.UITypeInternal = TypeUIs.UserDefined;
+                                        if (GetUIElementType(tm.UITypeUserDefined) != null)
                                         {
-                                            IsLayoutConsumed = true;
+                                            IsAttributeConsumed = true;
                                         }
                                         break;
                                 }
                             }
                             else if (xmlaName.Name == "UITypeSecond")
                             {
-                                o.UITypeUserDefinedSecond = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                tm.UITypeUserDefinedSecond = xmlaName.Value;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "UIHeight")
                             {
-                                o.UIHeight = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                tm.UIHeight = xmlaName.Value;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "UIWidth")
                             {
-                                o.UIWidth = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                tm.UIWidth = xmlaName.Value;
+                                IsAttributeConsumed = true;
                             }
                             else if (xmlaName.Name == "Value")
                             {
-                                o.Value = xmlaName.Value;
-                                IsLayoutConsumed = true;
+                                tm.Value = xmlaName.Value;
+                                IsAttributeConsumed = true;
                             }
 
 
-                            if (IsLayoutConsumed == false)
+                            if (IsAttributeConsumed == false)
                             {
                                 ErrorReporter.ErrorReporter.ReportError("OperationsTypeManager", ErrorLevel.ErrLvlCritErr, string.Format("While processing a member entry of [{0}] the [{1}] with a value of [{2}] was not recognized.", sID, xmlaName.Name, xmlaName.Value), false, true, false);
                             }
@@ -1141,13 +1138,13 @@ namespace BelneLia.BatchPlus.Types
                     }
                     // The member is added before its commands are parsed. The list holds the
                     // object, so the commands still show up through it.
-                    lmt.Add(o);
+                    lmt.Add(tm);
                     // Now if the member has children it is a group member.
                     if (xmln.ChildNodes.Count > 0)
                     {
                         // Command messages are labelled parent:member. For example, member "Speed"
                         // under "Mix" is labelled "Mix:Speed".
-                        ParseCommands(o.Commands, xmln, sID + ":" + o.Name);
+                        ParseCommands(tm.Commands, xmln, sID + ":" + tm.Name);
                     }
                 }
             }
@@ -1162,36 +1159,36 @@ namespace BelneLia.BatchPlus.Types
         /// <param name="xmlnParent"></param>
         public void ParseCommands(List<TypeCommand> lstCommands, XmlNode xmlnParent, string sID)
         {
-            TypeCommand o = null;
+            TypeCommand tc = null;
 
-            bool IsLayoutConsumed = false;
+            bool IsAttributeConsumed = false;
             // Only Command children are read. Other child elements of a member are ignored without
             // a report.
             foreach (XmlNode xmln in xmlnParent.ChildNodes)
             {
                 if (xmln.Name == "Command")
                 {
-                    o = new TypeCommand();
+                    tc = new TypeCommand();
                     foreach (XmlAttribute xmlaName in xmln.Attributes)
                     {
-                        IsLayoutConsumed = false;
+                        IsAttributeConsumed = false;
                         if (xmlaName.Name == "Action")
                         {
-                            o.Action = xmlaName.Value;
-                            IsLayoutConsumed = true;
+                            tc.Action = xmlaName.Value;
+                            IsAttributeConsumed = true;
                         }
                         else if (xmlaName.Name == "Event")
                         {
-                            o.Event = xmlaName.Value;
-                            IsLayoutConsumed = true;
+                            tc.Event = xmlaName.Value;
+                            IsAttributeConsumed = true;
                         }
 
-                        if (IsLayoutConsumed == false)
+                        if (IsAttributeConsumed == false)
                         {
                             ErrorReporter.ErrorReporter.ReportError("OperationsTypeManager", ErrorLevel.ErrLvlCritErr, string.Format("While processing Commands[{0}] the attribute [{1}] was not recognized.", sID, xmlaName.Name), false, true, false);
                         }
                     }
-                    lstCommands.Add(o);
+                    lstCommands.Add(tc);
                 }
             }
         }
@@ -1205,18 +1202,18 @@ namespace BelneLia.BatchPlus.Types
         public void ReportOperationGroups(TypeMember tm, string sIndent)
         {
             ErrorReporter.ErrorReporter.ReportError("OperationsTypeManager", ErrorLevel.ErrLvlThd, sIndent + "Group: GroupType[" + tm.GroupType + "]", false, true, true);
-            TypeSet ts = (TypeSet)sdGroupTypes[tm.GroupType];
-            foreach (TypeMember o in ts.Members)
+            TypeSet ts = sdGroupTypes[tm.GroupType];
+            foreach (TypeMember tmMember in ts.Members)
             {
                 // SetType is checked before GroupType, so a member carrying both is reported only
                 // as a set.
-                if (o.SetType != null)
+                if (tmMember.SetType != null)
                 {
-                    ReportOperationSets(o,sIndent + "     ");
+                    ReportOperationSets(tmMember,sIndent + "     ");
                 }
-                else if (o.GroupType != null)
+                else if (tmMember.GroupType != null)
                 {
-                    ReportOperationGroups(o, sIndent + "     ");
+                    ReportOperationGroups(tmMember, sIndent + "     ");
 
                 }
             }
@@ -1230,33 +1227,33 @@ namespace BelneLia.BatchPlus.Types
             // The indent is widened before the loop. Members of this set appear five spaces in,
             // and nested sets appear ten spaces in.
             sIndent += "     ";
-            foreach (TypeMember o in ts.Members)
+            foreach (TypeMember tmMember in ts.Members)
             {
-                if (o.SetType != null)
+                if (tmMember.SetType != null)
                 {
-                    ReportOperationSets(o, sIndent + "     ");
+                    ReportOperationSets(tmMember, sIndent + "     ");
                 }
                 else
                 {
-                    ErrorReporter.ErrorReporter.ReportError("OperationsTypeManager", ErrorLevel.ErrLvlThd, sIndent + "Member: DataType[" + o.DataType + "] UITypeInternal[" + o.UITypeInternal + "] UITypeUserDefined[" + o.UITypeUserDefined + "]", false, true, true);
-                    if (o.DataType != null)
+                    ErrorReporter.ErrorReporter.ReportError("OperationsTypeManager", ErrorLevel.ErrLvlThd, sIndent + "Member: DataType[" + tmMember.DataType + "] UITypeInternal[" + tmMember.UITypeInternal + "] UITypeUserDefined[" + tmMember.UITypeUserDefined + "]", false, true, true);
+                    if (tmMember.DataType != null)
                     {
                         // Missing data element types are caught and reported so the rest of the
                         // report continues.
                         try
                         {
-                            ReportOperationDataTypes(sdDataElementTypes[o.DataType], sIndent + "     ");
+                            ReportOperationDataTypes(sdDataElementTypes[tmMember.DataType], sIndent + "     ");
                         }
                         catch (Exception ex)
                         {
-                            ErrorReporter.ErrorReporter.ReportError("OperationsTypeManager", ErrorLevel.ErrLvlThd, "The DataElementType [" + o.DataType + "] had the following error: " + ex.Message, false, false, true);
+                            ErrorReporter.ErrorReporter.ReportError("OperationsTypeManager", ErrorLevel.ErrLvlThd, "The DataElementType [" + tmMember.DataType + "] had the following error: " + ex.Message, false, false, true);
                         }
                     }
-                    if (o.UITypeInternal == TypeUIs.UserDefined && o.UITypeUserDefined != null)
+                    if (tmMember.UITypeInternal == TypeUIs.UserDefined && tmMember.UITypeUserDefined != null)
                     {
                         // This lookup is not guarded. A user-defined UI type that was never loaded
                         // throws KeyNotFoundException.
-                        ReportOperationDataTypes(sdUIElementTypes[o.UITypeUserDefined], sIndent + "     ");
+                        ReportOperationDataTypes(sdUIElementTypes[tmMember.UITypeUserDefined], sIndent + "     ");
                     }
                 }
             }
