@@ -935,19 +935,9 @@ namespace BelneLia.BatchPlus.Types
       {
          get
          {
-            bool ReturnValue = false;
-
             // No predicate means always selected. Otherwise the predicate's current row must exist
             // and its value must equal PredicateValue exactly, case included.
-            bool isPredicateNull = (Predicate == null);
-            bool isPredicateNotEmptyAndHasValue = (Predicate != null && Predicate.Count > 0 && Predicate.Value == PredicateValue);
-
-            if (isPredicateNull == true || isPredicateNotEmptyAndHasValue == true)
-            {
-               ReturnValue = true;
-            }
-
-            return ReturnValue;
+            return (Predicate == null || (Predicate.Count > 0 && Predicate.Value == PredicateValue));
          }
       }
 
@@ -1115,7 +1105,7 @@ namespace BelneLia.BatchPlus.Types
             {
                try
                {
-                  Double dResult = System.Convert.ToDouble(value);
+                  System.Convert.ToDouble(value);
                }
                catch
                {

@@ -178,7 +178,7 @@ namespace BelneLia.BatchPlus.Types
 
         public void DataTreeFactorGroupSet(TypeMember tmGroupSet, List<DataElement> lstde, DataElement dePredicate, string sSelectionValue)
             {
-            TypeGroupSet tgsDataGroup = (TypeGroupSet) otm.GetGroupSetType(tmGroupSet.GroupSetType);
+            TypeGroupSet tgsDataGroup = otm.GetGroupSetType(tmGroupSet.GroupSetType);
 
             if(tgsDataGroup.UIType == TypeUIs.INFORMATIONBOX)
                 { 
@@ -219,7 +219,7 @@ namespace BelneLia.BatchPlus.Types
 
         public void DataTreeFactorGroup(TypeMember tmGroup, List<DataElement> lstde,DataElement dePredicate, string sSelectionValue)
             {
-            TypeGroup tgDataGroup = (TypeGroup) otm.GetGroupType(tmGroup.GroupType);
+            TypeGroup tgDataGroup = otm.GetGroupType(tmGroup.GroupType);
 
             DataGroup dg = new DataGroup(tgDataGroup);
             lstDataGroups.Add(dg);
@@ -340,7 +340,7 @@ namespace BelneLia.BatchPlus.Types
                                 de.RowIndex = j;
                                 if (!string.IsNullOrEmpty(de.Value) && de.HasData && de.GetValueLong() == lValue)
                                     {
-                                    return true; ;
+                                    return true;
                                     }
                                 }
                             }
@@ -361,7 +361,7 @@ namespace BelneLia.BatchPlus.Types
                         de.RowIndex = i;
                         if (!string.IsNullOrEmpty(de.Value) && de.HasData && de.Value != " " && de.GetValueLong() == lValue)
                             {
-                            return true; ;
+                            return true;
                             }
                         }
                     }
