@@ -14,7 +14,7 @@ namespace BelneLia.BatchPlus.Types
 		/// Built lazily on first request and never rebuilt, so the embedded document is parsed at
 		/// most once per process in single-threaded use.
 		/// </summary>
-		private static OperationsPropertiesManager ohm;
+		private static OperationsPropertiesManager opmSingleton;
 
 		/// <summary>
 		/// Provides a means to access with the OperationsPropertiesManager
@@ -24,12 +24,12 @@ namespace BelneLia.BatchPlus.Types
 		{
 			// The check and the assignment are not locked, so two threads arriving together could
 			// each build and parse a separate instance.
-			if (ohm == null)
+			if (opmSingleton == null)
 			{
-				ohm = new OperationsPropertiesManager();
+				opmSingleton = new OperationsPropertiesManager();
 			}
 
-			return (ohm);
+			return (opmSingleton);
 		}
 
 		#region Data Access Methods
@@ -230,7 +230,7 @@ namespace BelneLia.BatchPlus.Types
 			XmlNode xmlTheData = xdTmp.FirstChild;
 
 			UInt64 ulCurrentKey = 0;
-			string sTemp = null;
+			string sHelpContext = null;
 			string sName = null;
 			string sHelpID = null;
 			string sDefaultValueMapping = null;
@@ -247,7 +247,7 @@ namespace BelneLia.BatchPlus.Types
 					{
 						//reset variables
 						ulCurrentKey = 0;
-						sTemp = null;
+						sHelpContext = null;
 						sName = null;
 						sHelpID = null;
 						sDefaultValueMapping = null;
@@ -299,7 +299,7 @@ namespace BelneLia.BatchPlus.Types
 							{
 								if (xInstanceAttributes.Value != "")
 								{
-									sTemp = xInstanceAttributes.Value;
+									sHelpContext = xInstanceAttributes.Value;
 								}
 							}
 							else if (xInstanceAttributes.Name == "Simulation")
@@ -362,11 +362,11 @@ namespace BelneLia.BatchPlus.Types
 							}
 						}
 
-						if (sTemp != null)
+						if (sHelpContext != null)
 						{
 							if (sdFieldHelpContext.ContainsKey (ulCurrentKey) == false)
 							{
-								sdFieldHelpContext.Add (ulCurrentKey, sTemp);
+								sdFieldHelpContext.Add (ulCurrentKey, sHelpContext);
 							}
 						}
 
